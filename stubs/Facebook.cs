@@ -1,0 +1,5 @@
+// Stand-in for Facebook's Unity SDK: the game only imports its namespace.
+namespace Facebook.Unity {
+    public static class FB {
+    }
+}

@@ -104,6 +104,7 @@ public class PuzzleManager : Singleton<PuzzleManager> {
 
         UpdateVisButtons();
         UpdateVisSound(false);
+        UpdateVisMusic(false);
 
         mCurrParentalTouch = 0;
         for (int i = 0; i < mParentalButtons.Length; i++) {

@@ -644,7 +644,7 @@ public class PuzzleManager : Singleton<PuzzleManager> {
             mSoundButton[1].gameObject.SetActive(true);
             mSoundButton[2].gameObject.SetActive(false);
             mSoundSource.GetComponent<AudioSource>().volume = 1.0f;
-            mMusicSource.GetComponent<AudioSource>().volume = 1.0f;
+            mMusicSource.GetComponent<AudioSource>().volume = mMusicEnabled ? 1.0f : 0.0f;
             if (withShow) {
                 mSoundButton[1].GetComponent<Animation>().Play();
                 PlayClick();
@@ -667,7 +667,7 @@ public class PuzzleManager : Singleton<PuzzleManager> {
         if (mMusicEnabled) {
             mMusicButton[1].gameObject.SetActive(true);
             mMusicButton[2].gameObject.SetActive(false);
-            mMusicSource.GetComponent<AudioSource>().volume = 1.0f;
+            mMusicSource.GetComponent<AudioSource>().volume = mSoundEnabled ? 1.0f : 0.0f;
             if (withShow) {
                 mMusicButton[1].GetComponent<Animation>().Play();
                 PlayClick();

@@ -194,6 +194,7 @@ public class GameTests {
         Assert.Equal(0, mManager.mSoundSource.GetComponent<AudioSource>().volume);
         Assert.True(mManager.mSoundButton[2].activeSelf);
         Assert.False(mManager.mSoundButton[1].activeSelf);
+        Assert.Equal(0, mManager.mMusicSource.GetComponent<AudioSource>().volume);
         Steps("click SoundSwitch");
         Assert.Equal(1, mManager.mSoundSource.GetComponent<AudioSource>().volume);
     }
@@ -207,6 +208,8 @@ public class GameTests {
         Assert.True(mManager.mMusicButton[2].activeSelf);
         Assert.False(mManager.mMusicButton[1].activeSelf);
         Assert.Equal(1, mManager.mSoundSource.GetComponent<AudioSource>().volume);
+        Steps("click SoundSwitch", "click SoundSwitch");
+        Assert.Equal(0, mManager.mMusicSource.GetComponent<AudioSource>().volume);
     }
 
     [Fact]

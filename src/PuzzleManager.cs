@@ -312,8 +312,6 @@ public class PuzzleManager : Singleton<PuzzleManager> {
                   pieceObject.GetComponent<Image>().sprite.rect.width,
                   pieceObject.GetComponent<Image>().sprite.rect.height);
 
-        float escalatoX = imageBoxSize.x / piecePixelSize.x;
-        float escalatoY = imageBoxSize.y / piecePixelSize.y;
         adaptativeScale = Mathf.Min(imageBoxSize.x / piecePixelSize.x, imageBoxSize.y / piecePixelSize.y);
 
 
